@@ -44,9 +44,11 @@ namespace pptHelperPlugin
                 lock (cli)
                 {
                     // Encoding.Default is the ANSI code page, so the peer must decode with the
-                    // same page. Send failures are dropped.
+                    // same page. Send failures are dropped. UDP_SEND_ADDRESS replaces the
+                    // broadcast address where it is set.
                     var sendBuffer = Encoding.Default.GetBytes(commmand);
-                    cli.Send(sendBuffer, sendBuffer.Length, "255.255.255.255", 23333);
+                    var address = Environment.GetEnvironmentVariable("UDP_SEND_ADDRESS") ?? "255.255.255.255";
+                    cli.Send(sendBuffer, sendBuffer.Length, address, 23333);
                 }
             }
             catch (Exception)

@@ -1,0 +1,11 @@
+using Newtonsoft.Json.Linq;
+
+namespace pptHelperPlugin
+{
+    public interface IMessageSender
+    {
+        void sendCommand(JObject command);
+
+        void sendCommand(string commmand);
+    }
+}
