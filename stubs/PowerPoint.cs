@@ -38,8 +38,6 @@ namespace Microsoft.Office.Interop.PowerPoint
         private static int lastHwnd;
         private readonly List<SlideShowWindow> windows = new List<SlideShowWindow>();
 
-        public int Count { get { return windows.Count; } }
-
         public SlideShowWindow this[int index] { get { return windows[index - 1]; } }
 
         /// <summary>
