@@ -47,6 +47,41 @@ namespace Tests
         }
 
         [Fact]
+        public void AStartCancelledOnceRunsTheQueuedTasksOnTheNextAdd()
+        {
+            var log = new List<string>();
+            var finished = new ManualResetEvent(false);
+            var queue = new TaskQueue();
+            bool cancel = true;
+            queue.Starting += (s, e) => { e.Cancel = cancel; cancel = false; };
+            queue.Finished += (s, e) => finished.Set();
+
+            queue.AddTask(new SleepTask("1", log, 10));
+            queue.AddTask(new SleepTask("2", log, 10));
+
+            Assert.True(finished.WaitOne(5000));
+            lock (log) Assert.Equal(new[] { "start 1", "end 1", "start 2", "end 2" }, log);
+        }
+
+        [Fact]
+        public void AbortWhileTheTaskEndsWithinTheJoinDropsTheRestAndFinishesOnce()
+        {
+            var log = new List<string>();
+            int finished = 0;
+            var queue = new TaskQueue();
+            queue.Finished += (s, e) => Interlocked.Increment(ref finished);
+            queue.AddTask(new SleepTask("1", log, 200));
+            queue.AddTask(new SleepTask("2", log, 200));
+
+            queue.Abort();
+            Thread.Sleep(800);
+
+            Assert.False(queue.IsRunning);
+            Assert.Equal(1, finished);
+            lock (log) Assert.Equal(new[] { "start 1", "end 1" }, log);
+        }
+
+        [Fact]
         public void QueueNamesAreCaseInsensitive()
         {
             Assert.Same(TaskQueueTable.Instance.GetTaskQueue("Names"), TaskQueueTable.Instance.GetTaskQueue("NAMES"));

@@ -21,7 +21,7 @@ namespace Tests
             Assert.Equal("900150983CD24FB0D6963F7D28E17F72", Encoding.UTF8.GetBytes("abc").GetMd5().ToHexString());
             Assert.Null(((byte[])null).GetMd5());
             Assert.Equal("a+b%26c", "a b&c".Encode());
-            Assert.Equal("a+b7E", "a%20b~".UtilsReplace());
+            Assert.Equal("a+b%7E", "a%20b~".UtilsReplace());
         }
 
         [Fact]

@@ -156,7 +156,8 @@ namespace PowerPointAddIn1
             {
                 // A missing key makes OpenSubKey return null. The resulting exception is caught,
                 // so the 32-bit view below is tried.
-                obj = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\HiClass\BravevioPPTHelper").GetValue("InstallPath");
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\HiClass\BravevioPPTHelper"))
+                    obj = key.GetValue("InstallPath");
             }
             catch (Exception)
             {
@@ -170,7 +171,8 @@ namespace PowerPointAddIn1
                 {
                     // This is the registry view of 32-bit software on 64-bit Windows. If neither
                     // key exists the result is "".
-                    path = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\HiClass\BravevioPPTHelper").GetValue("InstallPath").ToString();
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Wow6432Node\HiClass\BravevioPPTHelper"))
+                        path = key.GetValue("InstallPath").ToString();
                 }
                 catch (Exception)
                 {
@@ -387,8 +389,8 @@ namespace PowerPointAddIn1
                     using (MD5CryptoServiceProvider md5CSP = new MD5CryptoServiceProvider())
                     {
                         byte[] md5Byte = md5CSP.ComputeHash(Foo);
-                        // The 16 hash bytes are decoded as ANSI text, not written as hex.
-                        md5Result = Encoding.Default.GetString(md5Byte);
+                        // The 16 hash bytes are written as hex.
+                        md5Result = md5Byte.ToHexString();
                     }
                 }
                 else {
@@ -396,7 +398,7 @@ namespace PowerPointAddIn1
                     using (MD5CryptoServiceProvider md5CSP = new MD5CryptoServiceProvider())
                     {
                         byte[] md5Byte = md5CSP.ComputeHash(bytes);
-                        md5Result = Encoding.Default.GetString(md5Byte);
+                        md5Result = md5Byte.ToHexString();
                     }
                 }
             }
@@ -406,7 +408,7 @@ namespace PowerPointAddIn1
                 using (MD5CryptoServiceProvider md5CSP = new MD5CryptoServiceProvider())
                 {
                     byte[] md5Byte = md5CSP.ComputeHash(bytes);
-                    md5Result = Encoding.Default.GetString(md5Byte);
+                    md5Result = md5Byte.ToHexString();
                 }
             }
             return md5Result;
@@ -418,7 +420,8 @@ namespace PowerPointAddIn1
             // Null in gives null out.
             if (value != null)
             {
-                data = MD5.Create().ComputeHash(value);
+                using (MD5 md5 = MD5.Create())
+                    data = md5.ComputeHash(value);
             }
             return data;
         }
@@ -483,8 +486,8 @@ namespace PowerPointAddIn1
             string ans = value;
             if (!string.IsNullOrWhiteSpace(ans))
             {
-                // "a%20b~" becomes "a+b7E".
-                ans = ans.Replace("%20", "+").Replace("~", "7E");
+                // "a%20b~" becomes "a+b%7E".
+                ans = ans.Replace("%20", "+").Replace("~", "%7E");
             }
             return ans;
         }

@@ -46,20 +46,21 @@ namespace TaskQueueDemo
             lock (queue)
             {
                 queue.Enqueue(task);
-            }
 
-            // Work starts here only when the queue is idle; otherwise the running task's Finished
-            // handler picks up the new task. If a Starting handler cancels, the task stays queued.
-            if (currentTask == null && queue.Count <= 1)
-            {
-                var e = new CancelEventArgs();
-                if (Starting != null)
+                // Work starts here only when the queue is idle; otherwise the running task's Finished
+                // handler picks up the new task. If a Starting handler cancels, the task stays queued
+                // and the next AddTask starts it.
+                if (currentTask == null)
                 {
-                    Starting(this, e);
-                }
+                    var e = new CancelEventArgs();
+                    if (Starting != null)
+                    {
+                        Starting(this, e);
+                    }
 
-                if (!e.Cancel)
-                    ProcessNext();
+                    if (!e.Cancel)
+                        ProcessNext();
+                }
             }
         }
 
@@ -107,7 +108,13 @@ namespace TaskQueueDemo
 
         public void Abort()
         {
-            
+            // Cleared first, so a task that finishes on its own within Abort starts no other.
+            lock (queue)
+            {
+                queue.Clear();
+            }
+            Task task = currentTask;
+
                 // currentTask is null when the queue is idle; the resulting exception is swallowed
                 // here.
                 try
@@ -118,13 +125,10 @@ namespace TaskQueueDemo
                 {
                 }
             
-            
-            lock (queue)
-            {
-                queue.Clear();
-            }
-            // With the queue cleared, this sets currentTask to null and raises Finished.
-            task_Finished(currentTask, new EventArgs());
+            // With the queue cleared, this sets currentTask to null and raises Finished, unless the
+            // task finished on its own and so has done both already.
+            if (currentTask == task)
+                task_Finished(currentTask, new EventArgs());
         }
     }
 }
