@@ -40,39 +40,38 @@ namespace PowerPointAddIn1
                 if (msgSlide.View.PointerType != last || msgSlide.View.PointerColor.RGB != rgb)
                 {
 
-                    JObject param2 = new JObject();
-                    param2["from"] = "ID_APP_ASSISTANT_PLUGIN";
-                    param2["to"] = "ID_APP_ASSISTANT";
-                    param2["handle"] = msgSlide.HWND;
-                    param2["eventid"] = "ID_INNER_PEN_CHANGED";
+                    JObject info = new JObject();
+                    info["from"] = "ID_APP_ASSISTANT_PLUGIN";
+                    info["to"] = "ID_APP_ASSISTANT";
+                    info["handle"] = msgSlide.HWND;
+                    info["eventid"] = "ID_INNER_PEN_CHANGED";
                     JObject property = new JObject();
                     property["penType"] = (int)msgSlide.View.PointerType;
                     try
                     {
-                        // Office RGB keeps red in the low byte, hence the crossed assignment:
-                        // 0x00FF0000 gives colorB 255.
-                        var colorR = (msgSlide.View.PointerColor.RGB & 0xFF0000) >> 16;
+                        // Office RGB keeps red in the low byte: 0x00FF0000 gives colorB 255.
+                        var colorB = (msgSlide.View.PointerColor.RGB & 0xFF0000) >> 16;
                         var colorG = (msgSlide.View.PointerColor.RGB & 0xff00) >> 8;
-                        var colorB = (msgSlide.View.PointerColor.RGB & 0xff);
-                        property["colorR"] = colorB;
+                        var colorR = (msgSlide.View.PointerColor.RGB & 0xff);
+                        property["colorR"] = colorR;
                         property["colorG"] = colorG;
-                        property["colorB"] = colorR;
+                        property["colorB"] = colorB;
                     }
                     catch (Exception)
                     {
                     }
-                    param2["property"] = property;
-                    sender.slotPPTStateChange(param2.GetJsonString());
+                    info["property"] = property;
+                    sender.slotPPTStateChange(info.GetJsonString());
 
 
                     
-                    // This local shadows the rgb property. It stays 0 if the colour cannot be
-                    // read, while the pen type is still passed on.
-                    int rgb = 0;
+                    // It stays 0 if the colour cannot be read, while the pen type is still passed
+                    // on.
+                    int currentRgb = 0;
                     
                         try
                         {
-                            rgb = msgSlide.View.PointerColor.RGB;
+                            currentRgb = msgSlide.View.PointerColor.RGB;
                         }
                         catch (Exception)
                         {
@@ -81,7 +80,7 @@ namespace PowerPointAddIn1
 
                     
                     // Raised after the report is sent, with the presentation's full path.
-                    SlidePenColorChangedEvent?.Invoke(msgSlide.Presentation.FullName, msgSlide.View.PointerType, rgb);
+                    SlidePenColorChangedEvent?.Invoke(msgSlide.Presentation.FullName, msgSlide.View.PointerType, currentRgb);
                 }
 
             }

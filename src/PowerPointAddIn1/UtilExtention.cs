@@ -83,17 +83,17 @@ namespace PowerPointAddIn1
         /// <summary>
         /// 获取SlideShowWindow中对PPT窗口的句柄
         /// </summary>
-        /// <param name="pres"></param>
+        /// <param name="windows"></param>
         /// <returns></returns>
-        public static List<int> GetAllHandle(this Microsoft.Office.Interop.PowerPoint.SlideShowWindows pres)
+        public static List<int> GetAllHandle(this Microsoft.Office.Interop.PowerPoint.SlideShowWindows windows)
         {
             // One entry per running slide show, as the HWND values that the JSON reports carry.
-            List<int> nums = new List<int>();
-            foreach (Microsoft.Office.Interop.PowerPoint.SlideShowWindow slideShow in pres)
+            List<int> handles = new List<int>();
+            foreach (Microsoft.Office.Interop.PowerPoint.SlideShowWindow slideShow in windows)
             {
-                nums.Add(slideShow.HWND);
+                handles.Add(slideShow.HWND);
             }
-            return nums;
+            return handles;
         }
 
         /// <summary>
@@ -103,19 +103,19 @@ namespace PowerPointAddIn1
         public static List<int> GetAllWindowHandles()
         {
 
-            List<int> ideas = new List<int>();//存储桌面顶层窗口句柄
-            List<string> ideasTitle = new List<string>();//存储桌面顶层窗口Title
+            List<int> handles = new List<int>();//存储桌面顶层窗口句柄
+            List<string> titles = new List<string>();//存储桌面顶层窗口Title
             // The desktop's first child is the top of the top-level Z order. GW_HWNDNEXT then
             // walks downward until it returns IntPtr.Zero.
-            IntPtr WINDOW = GetWindow(GetDesktopWindow(), GetWindowCmd.GW_CHILD);   //获取桌面窗口句柄
-            while (WINDOW != IntPtr.Zero)
+            IntPtr window = GetWindow(GetDesktopWindow(), GetWindowCmd.GW_CHILD);   //获取桌面窗口句柄
+            while (window != IntPtr.Zero)
             {
                 //遍历桌面顶层窗口句柄
-                ideas.Add(WINDOW.ToInt32());    //添加该窗口的句柄
-                ideasTitle.Add(WINDOW.GetWindowTitle());     //添加窗口标题
-                WINDOW = GetWindow(WINDOW, GetWindowCmd.GW_HWNDNEXT);//获取下一个窗口句柄
+                handles.Add(window.ToInt32());    //添加该窗口的句柄
+                titles.Add(window.GetWindowTitle());     //添加窗口标题
+                window = GetWindow(window, GetWindowCmd.GW_HWNDNEXT);//获取下一个窗口句柄
             }
-            return ideas;
+            return handles;
         }
 
         /// <summary>
@@ -322,10 +322,10 @@ namespace PowerPointAddIn1
         {
             // The input is in Office order with red in the low byte, and the output is #rrggbb:
             // 0x0080FF gives "#ff8000".
-            var R = (value & 0xFF0000) >> 16;
+            var B = (value & 0xFF0000) >> 16;
             var G = (value & 0xff00) >> 8;
-            var B = (value & 0xff);
-            return "#" + string.Format("{0:x2}", B) + string.Format("{0:x2}", G) + string.Format("{0:x2}", R);
+            var R = (value & 0xff);
+            return "#" + string.Format("{0:x2}", R) + string.Format("{0:x2}", G) + string.Format("{0:x2}", B);
         }
 
         /// <summary>
@@ -385,10 +385,10 @@ namespace PowerPointAddIn1
                 // hashed instead, so those results differ on every call.
                 if (File.Exists(filename))
                 {
-                    byte[] Foo = File.ReadAllBytes(filename);
+                    byte[] fileBytes = File.ReadAllBytes(filename);
                     using (MD5CryptoServiceProvider md5CSP = new MD5CryptoServiceProvider())
                     {
-                        byte[] md5Byte = md5CSP.ComputeHash(Foo);
+                        byte[] md5Byte = md5CSP.ComputeHash(fileBytes);
                         // The 16 hash bytes are written as hex.
                         md5Result = md5Byte.ToHexString();
                     }

@@ -44,14 +44,14 @@ namespace PowerPointAddIn1
                     // colour cannot be read.
                     try
                     {
-                        // Office RGB keeps red in the low byte, so the low byte goes to colorR:
-                        // 0x0000FF gives colorR 255 and colorB 0.
-                        var colorR = (slide.View.PointerColor.RGB & 0xFF0000) >> 16;
+                        // Office RGB keeps red in the low byte: 0x0000FF gives colorR 255 and
+                        // colorB 0.
+                        var colorB = (slide.View.PointerColor.RGB & 0xFF0000) >> 16;
                         var colorG = (slide.View.PointerColor.RGB & 0xff00) >> 8;
-                        var colorB = (slide.View.PointerColor.RGB & 0xff);
-                        property["colorR"] = colorB;
+                        var colorR = (slide.View.PointerColor.RGB & 0xff);
+                        property["colorR"] = colorR;
                         property["colorG"] = colorG;
-                        property["colorB"] = colorR;
+                        property["colorB"] = colorB;
                     }
                     catch (Exception)
                     {

@@ -6,6 +6,6 @@ namespace pptHelperPlugin
     {
         void sendCommand(JObject command);
 
-        void sendCommand(string commmand);
+        void sendCommand(string command);
     }
 }

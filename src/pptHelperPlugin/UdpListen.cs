@@ -37,7 +37,7 @@ namespace pptHelperPlugin
             }
         }
 
-        public void sendCommand(string commmand)
+        public void sendCommand(string command)
         {
             try
             {
@@ -46,7 +46,7 @@ namespace pptHelperPlugin
                     // Encoding.Default is the ANSI code page, so the peer must decode with the
                     // same page. Send failures are dropped. UDP_SEND_ADDRESS replaces the
                     // broadcast address where it is set.
-                    var sendBuffer = Encoding.Default.GetBytes(commmand);
+                    var sendBuffer = Encoding.Default.GetBytes(command);
                     var address = Environment.GetEnvironmentVariable("UDP_SEND_ADDRESS") ?? "255.255.255.255";
                     cli.Send(sendBuffer, sendBuffer.Length, address, 23333);
                 }
