@@ -21,7 +21,7 @@ namespace PowerPointAddIn1
           int GetPrivateProfileString(string section, string key, string def, StringBuilder returnvalue, int buffersize, string filepath);
 
 
-        public static string  GetFromRunetime(this string exe) {
+        public static string  GetFromRuntime(this string exe) {
             return Path.Combine(exePath, exe);
         }
 
@@ -37,7 +37,7 @@ namespace PowerPointAddIn1
             string version = "1.0.0";
             try
             {
-                string fileString = GetFromRunetime("version.ini");
+                string fileString = GetFromRuntime("version.ini");
                 if (File.Exists(fileString))
                 {
                     Ini ini = new Ini(fileString);
