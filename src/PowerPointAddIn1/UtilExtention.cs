@@ -277,7 +277,7 @@ namespace PowerPointAddIn1
             return param;
         }
 
-        public static string GetValue1(this JObject v, string property, String defaultValue)
+        public static string GetStringValue(this JObject v, string property, String defaultValue)
         {
             string ans = defaultValue;
             if (v.Contains(property))
