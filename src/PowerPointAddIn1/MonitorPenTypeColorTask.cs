@@ -16,14 +16,14 @@ namespace PowerPointAddIn1
     {
         public SlideShowWindow msgSlide { get; set; }
 
-        public System.Collections.Generic.List<int> penType = new System.Collections.Generic.List<int>() {
+        public List<int> penType = new List<int>() {
             (int)PpSlideShowPointerType.ppSlideShowPointerArrow,
             (int) PpSlideShowPointerType.ppSlideShowPointerPen,
             (int) PpSlideShowPointerType.ppSlideShowPointerEraser
         };
 
         public delegate void OnSlidePenColorChanged(string fullname, PpSlideShowPointerType pen, int rgb);
-        public event MonitorPenTypeColorTask.OnSlidePenColorChanged SlidePenColorChangedEvent;
+        public event OnSlidePenColorChanged SlidePenColorChangedEvent;
         public PpSlideShowPointerType last
         {
             get;
@@ -63,22 +63,17 @@ namespace PowerPointAddIn1
                     info["property"] = property;
                     sender.slotPPTStateChange(info.GetJsonString());
 
-
-                    
                     // It stays 0 if the colour cannot be read, while the pen type is still passed
                     // on.
                     int currentRgb = 0;
-                    
-                        try
-                        {
-                            currentRgb = msgSlide.View.PointerColor.RGB;
-                        }
-                        catch (Exception)
-                        {
-                        }
-                    
+                    try
+                    {
+                        currentRgb = msgSlide.View.PointerColor.RGB;
+                    }
+                    catch (Exception)
+                    {
+                    }
 
-                    
                     // Raised after the report is sent, with the presentation's full path.
                     SlidePenColorChangedEvent?.Invoke(msgSlide.Presentation.FullName, msgSlide.View.PointerType, currentRgb);
                 }

@@ -353,8 +353,7 @@ namespace PowerPointAddIn1
 
         public static string GetBase64(this string str)
         {
-            var encode = str;
-            var bytes = Encoding.UTF8.GetBytes(encode);
+            var bytes = Encoding.UTF8.GetBytes(str);
             return System.Convert.ToBase64String(bytes);
         }
 

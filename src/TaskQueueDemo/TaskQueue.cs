@@ -115,16 +115,16 @@ namespace TaskQueueDemo
             }
             Task task = currentTask;
 
-                // currentTask is null when the queue is idle; the resulting exception is swallowed
-                // here.
-                try
-                {
-                    currentTask.Abort();
-                }
-                catch (Exception)
-                {
-                }
-            
+            // currentTask is null when the queue is idle; the resulting exception is swallowed
+            // here.
+            try
+            {
+                currentTask.Abort();
+            }
+            catch (Exception)
+            {
+            }
+
             // With the queue cleared, this sets currentTask to null and raises Finished, unless the
             // task finished on its own and so has done both already.
             if (currentTask == task)
