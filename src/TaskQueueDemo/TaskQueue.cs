@@ -115,11 +115,11 @@ namespace TaskQueueDemo
             }
             Task task = currentTask;
 
-            // currentTask is null when the queue is idle; the resulting exception is swallowed
+            // task is null when the queue is idle; the resulting exception is swallowed
             // here.
             try
             {
-                currentTask.Abort();
+                task.Abort();
             }
             catch (Exception)
             {
@@ -128,7 +128,7 @@ namespace TaskQueueDemo
             // With the queue cleared, this sets currentTask to null and raises Finished, unless the
             // task finished on its own and so has done both already.
             if (currentTask == task)
-                task_Finished(currentTask, new EventArgs());
+                task_Finished(task, new EventArgs());
         }
     }
 }
