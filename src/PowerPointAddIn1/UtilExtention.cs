@@ -385,30 +385,18 @@ namespace PowerPointAddIn1
                 if (File.Exists(filename))
                 {
                     byte[] fileBytes = File.ReadAllBytes(filename);
-                    using (MD5CryptoServiceProvider md5CSP = new MD5CryptoServiceProvider())
-                    {
-                        byte[] md5Byte = md5CSP.ComputeHash(fileBytes);
-                        // The 16 hash bytes are written as hex.
-                        md5Result = md5Byte.ToHexString();
-                    }
+                    // The 16 hash bytes are written as hex.
+                    md5Result = fileBytes.GetMd5().ToHexString();
                 }
                 else {
                     var bytes = Encoding.Default.GetBytes(filename.addTime());
-                    using (MD5CryptoServiceProvider md5CSP = new MD5CryptoServiceProvider())
-                    {
-                        byte[] md5Byte = md5CSP.ComputeHash(bytes);
-                        md5Result = md5Byte.ToHexString();
-                    }
+                    md5Result = bytes.GetMd5().ToHexString();
                 }
             }
             catch (Exception)
             {
                 var bytes = Encoding.Default.GetBytes(filename.addTime());
-                using (MD5CryptoServiceProvider md5CSP = new MD5CryptoServiceProvider())
-                {
-                    byte[] md5Byte = md5CSP.ComputeHash(bytes);
-                    md5Result = md5Byte.ToHexString();
-                }
+                md5Result = bytes.GetMd5().ToHexString();
             }
             return md5Result;
         }
